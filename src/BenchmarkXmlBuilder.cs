@@ -154,7 +154,7 @@ namespace UICore.Code
             AddInfo(ApplicationInfoName.ResultId, Identifier.RandomId);
 
             // Install id
-            AddInfo(ApplicationInfoName.InstallId, Identifier.InstallId);
+            AddInfo(ApplicationInfoName.InstallId, FeatureManager.getInstance().InstallId());
 
             // Test versions
             AddTestVersions();

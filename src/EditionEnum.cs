@@ -8,6 +8,7 @@ namespace UICore.Code
         Basic,
         Advanced,
         Professional,
-        Developer
+        Developer,
+        Invalid
     }
 }

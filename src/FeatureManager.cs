@@ -259,7 +259,7 @@ namespace UICore.Code
         /// Cached after the first call. The ID is created once per user and domain store, as a new
         /// GUID string, and later calls read it back from there.
         /// </summary>
-        private string InstallId()
+        public string InstallId()
         {
             if (m_InstallId != "")
             {

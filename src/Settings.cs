@@ -1,5 +1,4 @@
 using System;
-using UICore.Code.Mvvm;
 
 namespace UICore.Code
 {

@@ -1,4 +1,3 @@
-using UICore.Code.Mvvm;
 
 namespace UICore.Code
 {
