@@ -443,10 +443,8 @@ namespace UICore.Code
             if (selection.L11CT)
                 AppendSelectedWorkloadElement(Id.L11CTP);
 
-            // This appends Id.Interactive, but BuildSetDefinitions accepts only Id.L11Interactive,
-            // so the two ids must be equal or the build throws.
             if (selection.interactive)
-                AppendSelectedWorkloadElement(Id.Interactive);
+                AppendSelectedWorkloadElement(Id.L11Interactive);
         }
 
         public bool IsTestSetSelected(string id, string profile)
@@ -700,13 +698,13 @@ namespace UICore.Code
         }
 
         /// <summary>
-        /// The long value is sent as a float, so values above 2^24 can lose precision. For example,
-        /// 16777217 is stored as 16777216.
+        /// The long value is written in full with the invariant culture, so an adapter LUID keeps
+        /// every digit.
         /// </summary>
         public void SetSetting(string name, long longSetting)
         {
             var settingsElem = getGlobalSettingsElement();
-            XmlUtil.SetSetting(settingsElem, name, (float)longSetting);
+            XmlUtil.SetSetting(settingsElem, name, longSetting.ToString(NumberFormatInfo.InvariantInfo));
         }
 
         public bool IsFrameOutputEnabled
@@ -714,12 +712,11 @@ namespace UICore.Code
             get
             {
                 bool enabled = false;
-                // This matches only a setting with a child name element equal to
-                // "EnableFrameOutput" and a child element named Value. If the text is missing or
-                // is not "true" or "false", the result is false.
-                XmlElement frameOutputElem = xml.SelectSingleNode(@"//setting[name=""EnableFrameOutput""]/Value") as XmlElement;
+                // The flag is written through XmlUtil.SetSetting under Id.EnableFrameOutput, which
+                // stores booleans as "1" and "0". A missing setting gives false.
+                XmlElement frameOutputElem = xml.SelectSingleNode(@"//setting[name=""" + Id.EnableFrameOutput + @"""]/value") as XmlElement;
                 if (frameOutputElem != null)
-                    bool.TryParse(frameOutputElem.InnerXml, out enabled);
+                    enabled = frameOutputElem.InnerXml == "1";
 
                 return enabled;
             }
