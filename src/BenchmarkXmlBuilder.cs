@@ -698,13 +698,13 @@ namespace UICore.Code
         }
 
         /// <summary>
-        /// The long value is written in full with the invariant culture, so an adapter LUID keeps
-        /// every digit.
+        /// The long value is sent as a float, so values above 2^24 can lose precision. For example,
+        /// 16777217 is stored as 16777216.
         /// </summary>
         public void SetSetting(string name, long longSetting)
         {
             var settingsElem = getGlobalSettingsElement();
-            XmlUtil.SetSetting(settingsElem, name, longSetting.ToString(NumberFormatInfo.InvariantInfo));
+            XmlUtil.SetSetting(settingsElem, name, (float)longSetting);
         }
 
         public bool IsFrameOutputEnabled
