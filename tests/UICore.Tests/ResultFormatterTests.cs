@@ -24,9 +24,9 @@ namespace UICore.Tests
             Assert.Equal(2, formatter.Xml.SelectNodes("/results/result").Count);
             Assert.Null(formatter.Xml.SelectSingleNode("/results/result/@file"));
 
-            formatter.Format(new[] { first, second }, new[] { "a.3dmark-result", "b.3dmark-result" });
+            formatter.Format(new[] { first, second }, new[] { "a.result", "b.result" });
             XmlNode secondSummary = formatter.Xml.SelectNodes("/results/result")[1];
-            Assert.Equal("b.3dmark-result", secondSummary.Attributes["file"].Value);
+            Assert.Equal("b.result", secondSummary.Attributes["file"].Value);
             Assert.Equal("3150", secondSummary.SelectSingleNode("score[@name='IceStormPhysicsScore']").InnerText);
             Assert.NotNull(secondSummary.SelectSingleNode("info[@name='result_id']"));
         }
