@@ -199,6 +199,7 @@ namespace UICore.Code
         {
             StreamReader streamReader = new System.IO.StreamReader(response.GetResponseStream());
             string retString = streamReader.ReadToEnd();
+            response.Close();
             this.BenchmarkRunJson = Newtonsoft.Json.Linq.JObject.Parse(retString);
             ViewResultOnlineUrl = BenchmarkRunJson.landingUri;
             if (ViewResultOnlineUrl != null && ViewResultOnlineUrl.Length == 0)

@@ -47,6 +47,10 @@ namespace UICore.Tests
                 // Looked up again, the result is found at once and nothing is uploaded.
                 manager.Post(new OnlineInstructions(ServerChoice.Public, true, false, false));
                 Assert.Equal(guid, (string)manager.BenchmarkRunJson.resultUuid);
+
+                // A third lookup answered 200 still gets a connection.
+                manager.Post(new OnlineInstructions(ServerChoice.Public, true, false, false));
+                Assert.Equal("http://www.results.example/result/" + guid, (string)manager.BenchmarkRunJson.landingUri);
             }
         }
 
