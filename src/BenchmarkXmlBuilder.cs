@@ -697,14 +697,10 @@ namespace UICore.Code
             XmlUtil.SetSetting(settingsElem, name, stringSetting);
         }
 
-        /// <summary>
-        /// The long value is sent as a float, so values above 2^24 can lose precision. For example,
-        /// 16777217 is stored as 16777216.
-        /// </summary>
         public void SetSetting(string name, long longSetting)
         {
             var settingsElem = getGlobalSettingsElement();
-            XmlUtil.SetSetting(settingsElem, name, (float)longSetting);
+            XmlUtil.SetSetting(settingsElem, name, longSetting.ToString(NumberFormatInfo.InvariantInfo));
         }
 
         public bool IsFrameOutputEnabled

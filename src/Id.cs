@@ -210,8 +210,7 @@ namespace UICore.Code
 		};
 
         /// <summary>
-        /// The demo and the combined test are left out of these lists, so only the game tests and
-        /// the physics test count here even where a combined test exists.
+        /// The demo is left out of these lists; the game, physics and combined tests count here.
         /// </summary>
         public static readonly IDictionary<String, IList<String>> ScoreAffectingTestParts = new Dictionary<string, IList<String>>() {
 			{
@@ -229,13 +228,13 @@ namespace UICore.Code
 			{
                 FireStrikeP,
 				new ReadOnlyCollection<String>(new List<String>() {
-						L11GT1P,L11GT2P,L11PTP
+						L11GT1P,L11GT2P,L11PTP,L11CTP
 				})
 			},
 			{
                 FireStrikeX,
 				new ReadOnlyCollection<String>(new List<String>() {
-						L11GT1X,L11GT2X,L11PTX
+						L11GT1X,L11GT2X,L11PTX,L11CTX
 				})
 			}
 		};

@@ -244,10 +244,6 @@ namespace UICore.Code
             ParticleIlluminationQuality = 0;
         }
 
-        /// <summary>
-        /// Unlike the other presets this one does not assign FullTestLoop, so a previous value
-        /// stays in effect.
-        /// </summary>
         private void forceFL11Extreme()
         {
             // Raises resolution to 2560x1440, switches to 16x anisotropic filtering, doubles the
@@ -258,6 +254,7 @@ namespace UICore.Code
             MaxAFAnisotropy = 16;
             MaxShadowMapSize = 2048;
             SingleComponentTestTimelineLoop = false;
+            FullTestLoop = false;
             EnableDemoAudio = true;
             EnableWindowMode = false;
             EnableVerticalSync = false;

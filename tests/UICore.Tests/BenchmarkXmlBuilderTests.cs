@@ -173,17 +173,16 @@ namespace UICore.Tests
             Assert.Equal(8, definition.SelectNodes("/benchmark/settings/setting").Count);
             Assert.Null(Setting(definition, Id.ScreenWidth));
 
-            var custom = new Settings { IsDefaultSettings = false };
+            var custom = new Settings { IsDefaultSettings = false, DxgiAdapterLuid = 4294967297 };
             custom.forcePreset(new Preset(Preset.Enum.FL11Extreme));
             builder.SetDefaultOrCustomSettings(custom);
-            builder.SetSetting("long_setting", 1048576L);
             builder.SetEnableLogging();
             definition = builder.Build(GraphicsDeviceCaps.Instances[0], "gui");
             Assert.Equal("2560", Setting(definition, Id.ScreenWidth));
             Assert.Equal("11_0", Setting(definition, Id.DirectXFeatureLevel));
             Assert.Equal("1.5", Setting(definition, Id.GlobalTessellationFactor));
             Assert.Equal("0", Setting(definition, Id.EnableWindowMode));
-            Assert.Equal("1048576", Setting(definition, "long_setting"));
+            Assert.Equal("4294967297", Setting(definition, Id.DxgiAdapterLuid));
             Assert.Equal("1", Setting(definition, Id.EnableDebugLog));
             Assert.True(Directory.Exists(Setting(definition, "base_log_path")));
         }

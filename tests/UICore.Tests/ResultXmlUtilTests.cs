@@ -13,7 +13,10 @@ namespace UICore.Tests
                 "</workload></workloads></set>";
         }
 
-        private static XmlDocument CanceledFireStrike()
+        private const string Ok = "<results><result><primary_result>50.5</primary_result><status>OK</status></result></results>";
+        private const string Canceled = "<results><result><status code='1000'>Canceled</status></result></results>";
+
+        private static XmlDocument FireStrike(string gt2, string physics, string combined)
         {
             var doc = new XmlDocument();
             doc.LoadXml("<benchmark><application_info>" +
@@ -21,9 +24,8 @@ namespace UICore.Tests
                 "<selected_workload name='FireStrikeGt1P'/><selected_workload name='FireStrikeGt2P'/>" +
                 "<selected_workload name='FireStrikePhysicsP'/><selected_workload name='FireStrikeCombinedP'/>" +
                 "</selected_workloads></application_info><sets>" +
-                Set("FireStrikeGt1P", "<results><result><primary_result>50.5</primary_result><status>OK</status></result></results>") +
-                Set("FireStrikeGt2P", "<results><result><status code='1000'>Canceled</status></result></results>") +
-                Set("FireStrikePhysicsP", "") +
+                Set("FireStrikeGt1P", Ok) + Set("FireStrikeGt2P", gt2) + Set("FireStrikePhysicsP", physics) +
+                (combined == null ? "" : Set("FireStrikeCombinedP", combined)) +
                 "</sets><results><result><name>FireStrikeGraphicsScoreP</name><value>11500</value><status>OK</status></result>" +
                 "<result><name>FireStrikeOverallScoreP</name><value></value><status>OK</status></result></results></benchmark>");
             return doc;
@@ -32,7 +34,7 @@ namespace UICore.Tests
         [Fact]
         public void ACancelMarksEveryLaterSelectedWorkloadWithoutStatus()
         {
-            Results results = ResultXmlUtil.ExtractTestResults(CanceledFireStrike());
+            Results results = ResultXmlUtil.ExtractTestResults(FireStrike(Canceled, "", null));
             TestResults fireStrike = results.TestResults[Id.FireStrikeP];
 
             Assert.Equal("1.1", fireStrike.TestVersion);
@@ -56,6 +58,16 @@ namespace UICore.Tests
             Assert.False(fireStrike.TestScores[Id.FireStrikeOverallScoreP].IsValuePresent);
             Assert.Equal(Id.PresetL11Performance, fireStrike.TestScores[Id.FireStrikeOverallScoreP].Preset);
             Assert.Same(fireStrike.TestScores[Id.FireStrikeGraphicsScoreP], fireStrike.GetScoreByType(ScoreType.GRAPHICS_SCORE));
+        }
+
+        [Fact]
+        public void ACanceledCombinedTestCancelsTheTest()
+        {
+            TestResults fireStrike = ResultXmlUtil.ExtractTestResults(FireStrike(Ok, Ok, Canceled)).TestResults[Id.FireStrikeP];
+
+            Assert.False(fireStrike.TestPartScores[Id.L11PTP].IsCanceled);
+            Assert.True(fireStrike.IsCanceled);
+            Assert.True(fireStrike.IsError);
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace UICore.Tests
             Assert.Equal("anisotropic", settings.TextureFilteringMode);
             Assert.Equal(16, settings.MaxAFAnisotropy);
             Assert.Equal(1.5f, settings.VolumetricSampleCount);
-            Assert.True(settings.FullTestLoop);
+            Assert.False(settings.FullTestLoop);
 
             settings.forcePreset(new Preset(Preset.Enum.Custom));
             Assert.Equal(2048, settings.MaxShadowMapSize);
