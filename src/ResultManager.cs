@@ -214,6 +214,7 @@ namespace UICore.Code
             // to upload it.
             if (response.StatusCode == HttpStatusCode.NotFound)
             {
+                response.Close();
                 this.BenchmarkRunJson = null;
                 return;
             }
@@ -222,6 +223,7 @@ namespace UICore.Code
                 MessageCodeEnum.connection_to_3dmark_com_failed,
                 "Connecting to www.results.example failed. Please try again later. ",
                 response.StatusCode + " " + response.StatusDescription, onlineInstructions));
+            response.Close();
             throw new Exception("Connecting to www.results.example failed");
         }
 
@@ -418,9 +420,10 @@ namespace UICore.Code
             }
 
             // Number format needs to be invariant (typically in most languages decimal separator
-            // is comma, but on file it could be comma or dot because 3rd party has created the file )
+            // is comma, but on file it could be comma or dot because 3rd party has created the file ),
+            // so a comma is read as the decimal separator.
 
-            return float.Parse(innerXml, NumberFormatInfo.InvariantInfo).ToString("f2");
+            return float.Parse(innerXml.Replace(',', '.'), NumberFormatInfo.InvariantInfo).ToString("f2");
         }
 
         private void ExtractOffLineInfo()

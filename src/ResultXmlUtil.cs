@@ -65,7 +65,7 @@ namespace UICore.Code
             // reports as absent.
             if (valueElem != null && valueElem.InnerXml.Trim().Length > 0)
             {
-                score.Value = float.Parse(valueElem.InnerXml, formatter);
+                score.Value = float.Parse(valueElem.InnerXml.Replace(',', '.'), formatter);
             }
 
             return score;

@@ -127,21 +127,26 @@ namespace UICore.Code
         }
 
         /// <summary>
-        /// True when at least one score-affecting part is valid, not only when all of them are. An
-        /// empty dictionary gives false.
+        /// True when every score-affecting part is valid and there is at least one. An empty
+        /// dictionary gives false.
         /// </summary>
         public bool IsDefaultOnlineValidationOk
         {
             get
             {
+                bool isOk = false;
                 foreach (Score score in TestPartScores.Values)
                 {
-                    if (score.IsScoreAffecting && score.IsScoreValid)
+                    if (score.IsScoreAffecting)
                     {
-                        return true;
+                        if (!score.IsScoreValid)
+                        {
+                            return false;
+                        }
+                        isOk = true;
                     }
                 }
-                return false;
+                return isOk;
             }
         }
 

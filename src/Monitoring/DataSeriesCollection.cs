@@ -115,7 +115,7 @@ namespace UICore.Code.Monitoring
                     }
                 }
                 else
-                    marker = new DataMarker(series.Workload, marked.Get(0).X);
+                    marker = new DataMarker(series.Workload, marked.Count() > 0 ? marked.Get(0).X : 0);
 
                 if (marker != null)
                     oldTotal.AddMarker(marker);
@@ -129,9 +129,8 @@ namespace UICore.Code.Monitoring
                         double seriesStart = marked.Get(0).X;
                         marked.GetAll().RemoveAll(item => item.X < seriesStart + 3);
                     }
-                // Inserted after the shift, so this point sits at its default position rather than
-                // at the workload's start.
-                marked.GetAll().Insert(0, new DataPoint()); // artificial zero
+                // Placed at the workload's start, where its marker is.
+                marked.GetAll().Insert(0, new DataPoint() { X = marker.X }); // artificial zero
                 oldTotal.Add(marked);
             }
             return result;

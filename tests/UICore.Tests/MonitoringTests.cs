@@ -108,10 +108,17 @@ namespace UICore.Tests
                 new[] { Id.L9GT1, Id.L9GT2 }, new[] { DataType.FPS });
             DataSeries total = Assert.Single(all.GetAll());
             Assert.Equal(Id.All, total.Workload);
-            Assert.Equal(new[] { -1.0, 1, 2, 60, -1, 62, 63 }, total.GetAll().Select(p => p.X));
+            Assert.Equal(new[] { 1.0, 1, 2, 60, 60, 62, 63 }, total.GetAll().Select(p => p.X));
             Assert.Equal(new[] { Id.L9GT1, Id.L9GT2 }, total.GetMarkers().Select(m => m.ID));
             Assert.Equal(new[] { 1.0, 60 }, total.GetMarkers().Select(m => m.X));
             Assert.Equal(2, collection.Get(1).Get(0).X);
+
+            var emptyFirst = new DataSeriesCollection();
+            emptyFirst.Add(new DataSeries(Id.IceStorm, Id.Performance, Id.L9GT1, DataType.FPS, 0));
+            emptyFirst.Add(Series(Id.L9GT2, DataType.FPS, 2));
+            total = Assert.Single(emptyFirst.CreateCollection(Id.IceStorm, Id.Performance,
+                new[] { Id.L9GT1, Id.L9GT2 }, new[] { DataType.FPS }).GetAll());
+            Assert.Equal(new[] { 0.0, 0, 2 }, total.GetAll().Select(p => p.X));
         }
 
         [Fact]

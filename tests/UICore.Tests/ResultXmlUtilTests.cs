@@ -47,8 +47,8 @@ namespace UICore.Tests
             Assert.True(fireStrike.IsError);
             Assert.False(fireStrike.IsCustom);
             Assert.True(fireStrike.HasScores);
-            Assert.True(fireStrike.IsDefaultOnlineValidationOk);
-            Assert.True(results.IsDefaultOnlineValidationOk);
+            Assert.False(fireStrike.IsDefaultOnlineValidationOk);
+            Assert.False(results.IsDefaultOnlineValidationOk);
             Assert.True(results.IsTestSelected(Id.FireStrikeP));
             Assert.False(results.IsTestSelected(Id.IceStorm));
             Assert.False(results.TestResults[Id.IceStorm].HasScores);
@@ -63,11 +63,14 @@ namespace UICore.Tests
         [Fact]
         public void ACanceledCombinedTestCancelsTheTest()
         {
-            TestResults fireStrike = ResultXmlUtil.ExtractTestResults(FireStrike(Ok, Ok, Canceled)).TestResults[Id.FireStrikeP];
+            TestResults fireStrike = ResultXmlUtil.ExtractTestResults(FireStrike(Ok.Replace("50.5", "50,5"), Ok, Canceled)).TestResults[Id.FireStrikeP];
 
             Assert.False(fireStrike.TestPartScores[Id.L11PTP].IsCanceled);
+            Assert.Equal(50.5f, fireStrike.TestPartScores[Id.L11GT2P].Value);
             Assert.True(fireStrike.IsCanceled);
             Assert.True(fireStrike.IsError);
+            Assert.False(fireStrike.IsDefaultOnlineValidationOk);
+            Assert.True(ResultXmlUtil.ExtractTestResults(FireStrike(Ok, Ok, Ok)).IsDefaultOnlineValidationOk);
         }
 
         [Fact]
