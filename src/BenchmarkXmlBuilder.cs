@@ -166,12 +166,18 @@ namespace UICore.Code
         }
 
         /// <summary>
-        /// Each call appends a new test_versions element, while AddTestVersion finds only the first
+        /// Replaces any earlier test_versions element, since AddTestVersion finds only the first
         /// one through SelectSingleNode.
         /// </summary>
         private void AddTestVersions()
         {
             XmlNode appInfoNode = getGlobalApplicationInfoElement();
+
+            XmlNode oldTestVersionsElem = appInfoNode.SelectSingleNode("test_versions");
+            if (oldTestVersionsElem != null)
+            {
+                appInfoNode.RemoveChild(oldTestVersionsElem);
+            }
 
             XmlElement testVersionsElem = xml.CreateElement("test_versions");
 
@@ -288,7 +294,7 @@ namespace UICore.Code
             SetSetting(Id.ResultId, GetApplicationInfo(Id.ResultId));
 
             // Application info and the result id have already been written to the builder's
-            // document, so a second Build call appends another test_versions element there.
+            // document, so a second Build call writes them there again.
             XmlDocument finalXml = xml.Clone() as XmlDocument;
             BuildSetDefinitions(finalXml);
             return finalXml;

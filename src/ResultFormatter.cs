@@ -170,6 +170,7 @@ namespace UICore.Code
             process.StartInfo.FileName = filename;
 
             process.Start();
+            process.Dispose();
         }
 
         private class ResultFilePair

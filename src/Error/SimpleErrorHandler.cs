@@ -77,8 +77,7 @@ namespace UICore.Code.Error
             {
                 try
                 {
-                    // "hh" is the 12-hour clock, so names taken 12 hours apart can clash.
-                    string logFileName = "3dmarkerror-" + DateTime.Now.ToString("yyyyMMddhhmmss", System.Globalization.CultureInfo.InvariantCulture) + ".txt";
+                    string logFileName = "3dmarkerror-" + DateTime.Now.ToString("yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture) + ".txt";
                     OpenLogFile(logFileName);
                 }
                 catch (Exception )
