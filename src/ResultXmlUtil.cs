@@ -89,11 +89,8 @@ namespace UICore.Code
                 return score;
             }
 
-            XmlElement scoreElem = doc.SelectSingleNode("/benchmark/results/result[name=\"" + testScoreName + "\"]")
-                as XmlElement;
-
             XmlElement valueElem = resultElem.SelectSingleNode("value") as XmlElement;
-            XmlElement statusElem = scoreElem.SelectSingleNode("status") as XmlElement;
+            XmlElement statusElem = resultElem.SelectSingleNode("status") as XmlElement;
 
             if (statusElem != null)
             {

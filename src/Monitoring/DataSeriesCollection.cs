@@ -184,10 +184,10 @@ namespace UICore.Code.Monitoring
                     // - multiply ratio with length of series to relocate the datapoint
                     foreach (var dataPoint in System.Linq.Enumerable.ToList (series.GetAll()))
                     {
-                        double currentDataTicks = ((System.TimeSpan)(dataPoint.TimeStamp - (System.DateTime)sync.SeriesStart)).Ticks; // separated to support old .net versions
+                        double currentDataTicks = (dataPoint.TimeStamp - (System.DateTime)sync.SeriesStart).Ticks; // separated to support old .net versions
                         // If start and end timestamps are equal this is zero and newX becomes NaN
                         // or infinite.
-                        double totalDataTicks = ((System.TimeSpan)((System.DateTime)sync.SeriesEnd - (System.DateTime)sync.SeriesStart)).Ticks; // separated to support old .net versions
+                        double totalDataTicks = ((System.DateTime)sync.SeriesEnd - (System.DateTime)sync.SeriesStart).Ticks; // separated to support old .net versions
                         double newX = currentDataTicks / totalDataTicks * sync.TimeSpanSeconds;
                         if ( newX > sync.TimeSpanSeconds - 0.5 || newX < 0.5 )
                             series.Remove(dataPoint);
@@ -255,16 +255,15 @@ namespace UICore.Code.Monitoring
                                 if (isX)
                                 {
                                     var point = new DataPoint();
-                                    double num2 = double.Parse(values[n], System.Globalization.CultureInfo.InvariantCulture);
-                                    point.X = num2;
+                                    point.X = double.Parse(values[n], System.Globalization.CultureInfo.InvariantCulture);
                                     series.Add(point);
                                 }
                                 else
                                 {
-                                    double num3 = double.Parse(values[n], System.Globalization.CultureInfo.InvariantCulture);
+                                    double y = double.Parse(values[n], System.Globalization.CultureInfo.InvariantCulture);
                                     // A Y row fills the most recently added series by position; a
                                     // Y row with no X row before it fails and clears the result.
-                                    result.Get(result.Count() - 1).Get(n - 6).Y = num3;
+                                    result.Get(result.Count() - 1).Get(n - 6).Y = y;
                                 }
                             }
                         }
