@@ -640,10 +640,10 @@ namespace UICore.Code
             XmlElement set = doc.CreateElement("set");
             sets.AppendChild(set);
 
-            XmlElement name0 = doc.CreateElement("name");
-            set.AppendChild(name0);
+            XmlElement setNameElem = doc.CreateElement("name");
+            set.AppendChild(setNameElem);
             // InnerXml parses the name as markup, so it must be valid XML text.
-            name0.InnerXml = name;
+            setNameElem.InnerXml = name;
 
             XmlElement workloads = doc.CreateElement("workloads");
             set.AppendChild(workloads);
@@ -651,9 +651,9 @@ namespace UICore.Code
             XmlElement workload = doc.CreateElement("workload");
             workloads.AppendChild(workload);
 
-            XmlElement name1 = doc.CreateElement("name");
-            workload.AppendChild(name1);
-            name1.InnerXml = name;
+            XmlElement workloadNameElem = doc.CreateElement("name");
+            workload.AppendChild(workloadNameElem);
+            workloadNameElem.InnerXml = name;
 
             XmlElement settings = doc.CreateElement("settings");
             workload.AppendChild(settings);
