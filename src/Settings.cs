@@ -157,7 +157,7 @@ namespace UICore.Code
         /// </summary>
         private void forceFL9()
         {
-            Resolution = new Resolution(1280, 720);
+            Resolution = new Resolution(Id.FL9_DEFAULT_WIDTH, Id.FL9_DEFAULT_HEIGHT);
             MsaaSampleCount = 1;
             TextureFilteringMode = "trilinear";
             MaxAFAnisotropy = 2;
@@ -188,7 +188,7 @@ namespace UICore.Code
 
         private void forceFL10()
         {
-            Resolution = new Resolution(1280, 720);
+            Resolution = new Resolution(Id.FL10_DEFAULT_WIDTH, Id.FL10_DEFAULT_HEIGHT);
             MsaaSampleCount = 1;
             TextureFilteringMode = "trilinear";
             MaxAFAnisotropy = 2;
@@ -218,7 +218,7 @@ namespace UICore.Code
         {
             // Steps up from FL10 in resolution, ambient occlusion counts, depth of field and
             // bloom; texture and shadow map settings stay the same.
-            Resolution = new Resolution(1920, 1080);
+            Resolution = new Resolution(Id.FL11_PERFORMANCE_DEFAULT_WIDTH, Id.FL11_PERFORMANCE_DEFAULT_HEIGHT);
             MsaaSampleCount = 1;
             TextureFilteringMode = "trilinear";
             MaxAFAnisotropy = 2;
@@ -248,7 +248,7 @@ namespace UICore.Code
         {
             // Raises resolution to 2560x1440, switches to 16x anisotropic filtering, doubles the
             // shadow map to 2048, and lifts tessellation and volumetric factors by 1.5.
-            Resolution = new Resolution(2560, 1440);
+            Resolution = new Resolution(Id.FL11_EXTREME_DEFAULT_WIDTH, Id.FL11_EXTREME_DEFAULT_HEIGHT);
             MsaaSampleCount = 1;
             TextureFilteringMode = "anisotropic";
             MaxAFAnisotropy = 16;
