@@ -26,7 +26,7 @@ namespace UICore.Code
             // on to the next index.
             if (adapter.OutputCount == 0)
             {
-                // Discard output-less adapters. No point in attempting to run the test photos device.
+                // Discard output-less adapters. No point in attempting to run the test on such a device.
                 continue;
             }
             sm_instances.Add(new GraphicsDeviceCaps(adapterIndex, adapter));

@@ -3,7 +3,7 @@ using System;
 namespace UICore.Code.Error
 {
     /// <summary>
-    /// An error from online key validation. It can carry its own support link, and the instructions
+    /// An error from online result validation. It can carry its own support link, and the instructions
     /// decide whether that link opens by itself.
     /// </summary>
     public class OnlineValidationError : AbstractError
